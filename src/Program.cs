@@ -27,8 +27,11 @@ static class Program {
         }
         try {
             // GetProcessById throws ArgumentException when no process has this id, so a stale pid
-            // file counts as not running.
+            // file counts as not running; so does a process started after the pid file was written,
+            // which only reuses the pid (a second allows for coarse clocks).
             Process p = Process.GetProcessById(pid);
+            if (p.StartTime > File.GetLastWriteTime(pidPath).AddSeconds(1))
+                throw new ArgumentException("pid reused");
             p.Kill();
             p.WaitForExit(5000);
             TryDelete(pidPath);
